@@ -33,33 +33,38 @@ namespace ELLEDEX.Monitor.Addons.Webroot.Utils
                     continue;
                 }
 
-                if (baseKey != null && productCodesKey != null)
+                using (baseKey)
+                using (productCodesKey)
                 {
-                    // A subkey with no DisplayName makes GetValue return null, and the Equals call
-                    // then throws; the catch below skips that entry.
-                    foreach (String productCodeKeyName in productCodesKey.GetSubKeyNames())
+                    if (baseKey != null && productCodesKey != null)
                     {
-                        try
+                        // A subkey with no DisplayName makes GetValue return null, and the Equals call
+                        // then throws; the catch below skips that entry.
+                        foreach (String productCodeKeyName in productCodesKey.GetSubKeyNames())
                         {
-                            var mySubKey = productCodesKey.OpenSubKey(productCodeKeyName);
+                            try
+                            {
+                                using (var mySubKey = productCodesKey.OpenSubKey(productCodeKeyName))
+                                {
+                                    // My sub key doesn't exist
+                                    if (mySubKey == null)
+                                        continue;
 
-                            // My sub key doesn't exist
-                            if (mySubKey == null)
-                                continue;
+                                    // DisplayName doesn't exist or has wrong value
+                                    if (!mySubKey.GetValue("DisplayName").Equals(name))
+                                        continue;
 
-                            // DisplayName doesn't exist or has wrong value
-                            if (!mySubKey.GetValue("DisplayName").Equals(name))
-                                continue;
-
-                            return productCodeKeyName;
-                        }
-                        catch (Exception)
-                        {
-                            // Silently continue and swallow exceptions if maybe 
-                            // something's wrong with the checked subTree in the registry
-                            // or checked value is missing
-                        }
-                    }    
+                                    return productCodeKeyName;
+                                }
+                            }
+                            catch (Exception)
+                            {
+                                // Silently continue and swallow exceptions if maybe 
+                                // something's wrong with the checked subTree in the registry
+                                // or checked value is missing
+                            }
+                        }    
+                    }
                 }
             }
 
