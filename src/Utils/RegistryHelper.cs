@@ -23,7 +23,7 @@ namespace ELLEDEX.Monitor.Addons.Webroot.Utils
 
                 try
                 {
-                    baseKey = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, regView);
+                    baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, regView);
                     productCodesKey = baseKey.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall");
                 }
                 catch (Exception)
